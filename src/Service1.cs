@@ -1,0 +1,82 @@
+using System;
+using System.Collections;
+using System.ServiceModel;
+using System.ServiceModel.Channels;
+using System.ServiceModel.Web;
+using System.Text;
+using System.Web.Script.Serialization;
+using System.Xml;
+using System.Xml.Serialization;
+
+namespace TalraFen
+{
+    [ServiceContract]
+    public interface IService1
+    {
+        [OperationContract]
+        [WebInvoke(UriTemplate = "/PullURI", RequestFormat = WebMessageFormat.Xml
+           , ResponseFormat = WebMessageFormat.Json, Method = "POST")]
+        Message PUlluri(Message pulluri);
+    }
+
+    public class Service1 : IService1
+    {
+        public Message PUlluri(Message pulluri)
+        {
+            string oimHeader = string.Empty;
+            string Src_Trn_No = string.Empty;
+            string Src_Request_Timestamp = string.Empty;
+            string Gcfr_Policy_No = string.Empty;
+            string searchuri = "https://docsutility.insurer.example/OmniDocsUploadAPI/Service.svc/OmniDocsSearchAPI";
+            APIRequest aPIRequest = new APIRequest();
+            string response = string.Empty;
+            ResponseMapping responseMapping = new ResponseMapping();
+            string outputresult = string.Empty;
+            string doctype = string.Empty;
+            int txn;
+            Hashtable hashtable1 = new Hashtable();
+            DAL caller = new DAL();
+            try
+            {
+                pulluri = pulluri.CreateBufferedCopy(Int32.MaxValue).CreateMessage();
+                PullURIRequest pullURIRequest;
+                using (XmlDictionaryReader xmlDictionaryReader = pulluri.GetReaderAtBodyContents())
+                {
+                    XmlSerializer xmlSerializer = new XmlSerializer(typeof(PullURIRequest), "https://www.digitallocker.gov.in/schema/issuer/v1/pullurirequest");
+                    XmlWriterSettings settings = new XmlWriterSettings
+                    {
+                        Encoding = Encoding.UTF8,
+                        Indent = true
+                    };
+                    pullURIRequest = (PullURIRequest)xmlSerializer.Deserialize(xmlDictionaryReader);
+                }
+                hashtable1.Clear();
+                hashtable1.Add("@RequestUri", "https://esb.insurer.example/TalraFen/Service1.svc/PullURI");
+                hashtable1.Add("@RequestMessage", pullURIRequest.ToString());
+
+                int logId = caller.execute_sprc_with_return("sp_TPA_InsertServiceLog", hashtable1);
+                txn = pullURIRequest.Txn;
+                oimHeader = pullURIRequest.DocDetails1.DigiLockerId;
+                Src_Request_Timestamp = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
+                Gcfr_Policy_No = pullURIRequest.DocDetails1.PolicyNumber;
+                doctype = pullURIRequest.DocDetails1.DocType;
+                string jsonsrch = @"{ ""Metadata"": { ""Sender"": { ""LogicalID"": ""BaNCS"", ""TaskID"": ""SearchDocument"", ""ReferenceID"": ""ABCDEFGHIJ"", ""CreationDateTime"": ""14/02/2024 17:59:19"", ""TODID"": ""365831033414022024"" } }, ""SearchRequest"": [ { ""CategoryID"": ""1003"", ""DocumentID"": """", ""ReferenceID"": """", ""FileName"": """", ""Description"": """", ""DataClassParam"": [ { ""DocSearchParamId"": ""2"", ""Value"": ""ABCDEFGHIJ"" } ] } ], ""SourceSystemName"": ""BaNCS"", ""SearchOperator"": ""AND"" }";
+                jsonsrch = jsonsrch.Replace("\"ABCDEFGHIJ\"", new JavaScriptSerializer().Serialize(Gcfr_Policy_No ?? string.Empty));
+                jsonsrch = jsonsrch.Replace("14/02/2024 17:59:19", Src_Request_Timestamp);
+                aPIRequest.CallSearchRequestAPI(searchuri, jsonsrch, ref response);
+                response = response.Replace(@"200_", "");
+                outputresult = responseMapping.omnisearchres(response, txn, doctype);
+                hashtable1.Clear();
+                hashtable1.Add("@Id", logId);
+                hashtable1.Add("@ResMessage", outputresult);
+                caller.execute_sprc("SP_UpdateLogs", hashtable1);
+            }
+            catch (Exception e)
+            {
+                e.Message.ToString();
+            }
+            Message result = WebOperationContext.Current.CreateTextResponse(outputresult, "application/xml", Encoding.UTF8);
+            return result;
+        }
+    }
+}
