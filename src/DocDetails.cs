@@ -5,6 +5,27 @@ namespace TalraFen
     [XmlRoot(ElementName = "DocDetails")]
     public class DocDetails
     {
+        [XmlElement(ElementName = "DocType")]
+        public string DocType
+        {
+            get;
+            set;
+        }
+
+        [XmlElement(ElementName = "DigiLockerId")]
+        public string DigiLockerId
+        {
+            get;
+            set;
+        }
+
+        [XmlElement(ElementName = "PolicyNumber")]
+        public string PolicyNumber
+        {
+            get;
+            set;
+        }
+
         [XmlElement(ElementName = "URI")]
         public string URI
         {

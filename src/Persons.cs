@@ -1,0 +1,14 @@
+namespace TalraFen
+{
+    public class Persons
+    {
+    }
+
+    public class Person
+    {
+    }
+
+    public class Photo
+    {
+    }
+}
