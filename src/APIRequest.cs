@@ -40,6 +40,7 @@ namespace TalraFen
                     var streamReader = new StreamReader(httpResponse.GetResponseStream());
                     var result = streamReader.ReadToEnd();
                     responseXML = result;
+                    httpResponse.Close();
 
                     return true;
 
@@ -112,6 +113,7 @@ namespace TalraFen
                     var streamReader = new StreamReader(httpResponse.GetResponseStream());
                     var result = streamReader.ReadToEnd();
                     responseXML = result;
+                    httpResponse.Close();
 
                     return true;
 
@@ -183,6 +185,7 @@ namespace TalraFen
                     var streamReader = new StreamReader(httpResponse.GetResponseStream());
                     var result = streamReader.ReadToEnd();
                     responseXML = result;
+                    httpResponse.Close();
 
                     return true;
 
@@ -249,6 +252,7 @@ namespace TalraFen
                     var streamReader = new StreamReader(httpResponse.GetResponseStream());
                     var result = streamReader.ReadToEnd();
                     responseXML = result;
+                    httpResponse.Close();
 
                     return true;
 
@@ -309,6 +313,7 @@ namespace TalraFen
                     var streamReader = new StreamReader(httpResponse.GetResponseStream());
                     var result = streamReader.ReadToEnd();
                     responseXML = result;
+                    httpResponse.Close();
 
                     return true;
 
@@ -362,6 +367,7 @@ namespace TalraFen
                 var responseStream = new StreamReader(httpResponse.GetResponseStream(), Encoding.UTF8);
                 var output = responseStream.ReadToEnd();
                 responseXML = output;
+                httpResponse.Close();
                 return true;
             }
             catch (Exception je)

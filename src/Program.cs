@@ -10,10 +10,16 @@ namespace TalraFen
     {
         public static void Main()
         {
-            WebServiceHost host = new WebServiceHost(typeof(Service1), new Uri(ConfigurationManager.AppSettings["BaseAddress"]));
-            host.Open();
+            Start();
             Console.WriteLine("Service1 listening at " + ConfigurationManager.AppSettings["BaseAddress"]);
             Thread.Sleep(Timeout.Infinite);
+        }
+
+        public static WebServiceHost Start()
+        {
+            WebServiceHost host = new WebServiceHost(typeof(Service1), new Uri(ConfigurationManager.AppSettings["BaseAddress"]));
+            host.Open();
+            return host;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -22,7 +23,7 @@ namespace TalraFen
                 string omnidocgamt = string.Empty;
                 string filename = string.Empty;
                 string oimDoctype = string.Empty;
-                string downloadurl = "https://docsutility.insurer.example/OmniDocsUploadAPI/Service.svc/OmniDocsDownloadAPI";
+                string downloadurl = ConfigurationManager.AppSettings["OmniDocsDownloadUri"] ?? "https://docsutility.insurer.example/OmniDocsUploadAPI/Service.svc/OmniDocsDownloadAPI";
                 APIRequest aPIRequest = new APIRequest();
                 string response = string.Empty;
                 string json = string.Empty;

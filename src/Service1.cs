@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Configuration;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Web;
@@ -27,7 +28,7 @@ namespace TalraFen
             string Src_Trn_No = string.Empty;
             string Src_Request_Timestamp = string.Empty;
             string Gcfr_Policy_No = string.Empty;
-            string searchuri = "https://docsutility.insurer.example/OmniDocsUploadAPI/Service.svc/OmniDocsSearchAPI";
+            string searchuri = ConfigurationManager.AppSettings["OmniDocsSearchUri"] ?? "https://docsutility.insurer.example/OmniDocsUploadAPI/Service.svc/OmniDocsSearchAPI";
             APIRequest aPIRequest = new APIRequest();
             string response = string.Empty;
             ResponseMapping responseMapping = new ResponseMapping();
