@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Configuration;
 using System.Net;
 using System.IO;
 using System.Security.Cryptography.X509Certificates;
@@ -145,7 +146,7 @@ namespace TalraFen
             }
         }
         /// <summary>
-        /// Sends a plain-text body with token headers through a fixed proxy, rather than the direct
+        /// Sends a plain-text body with token headers through a proxy, rather than the direct
         /// connection used by the other methods.
         /// </summary>
         public bool CallSubmitAPI(string url, string requestXML, ref string responseXML)
@@ -166,7 +167,7 @@ namespace TalraFen
                 // Every request from this method goes through this proxy. If the proxy cannot be
                 // reached, the result is a WebException with no response, so only e.Message comes
                 // back.
-                httpWebRequest.Proxy = new WebProxy("http://203.0.113.88:80");
+                httpWebRequest.Proxy = new WebProxy(ConfigurationManager.AppSettings["SubmitProxy"] ?? "http://203.0.113.88:80");
                 using (Stream stream = httpWebRequest.GetRequestStream())
                 {
                     if (stream == null)
