@@ -36,12 +36,12 @@ namespace TalraFen
 
                 try
                 {
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
-
-                    var streamReader = new StreamReader(httpResponse.GetResponseStream());
-                    var result = streamReader.ReadToEnd();
-                    responseXML = result;
-                    httpResponse.Close();
+                    using (var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse())
+                    using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
+                    {
+                        var result = streamReader.ReadToEnd();
+                        responseXML = result;
+                    }
 
                     return true;
 
@@ -109,12 +109,12 @@ namespace TalraFen
 
                 try
                 {
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
-
-                    var streamReader = new StreamReader(httpResponse.GetResponseStream());
-                    var result = streamReader.ReadToEnd();
-                    responseXML = result;
-                    httpResponse.Close();
+                    using (var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse())
+                    using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
+                    {
+                        var result = streamReader.ReadToEnd();
+                        responseXML = result;
+                    }
 
                     return true;
 
@@ -181,12 +181,12 @@ namespace TalraFen
 
                 try
                 {
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
-
-                    var streamReader = new StreamReader(httpResponse.GetResponseStream());
-                    var result = streamReader.ReadToEnd();
-                    responseXML = result;
-                    httpResponse.Close();
+                    using (var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse())
+                    using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
+                    {
+                        var result = streamReader.ReadToEnd();
+                        responseXML = result;
+                    }
 
                     return true;
 
@@ -248,12 +248,12 @@ namespace TalraFen
 
                 try
                 {
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
-
-                    var streamReader = new StreamReader(httpResponse.GetResponseStream());
-                    var result = streamReader.ReadToEnd();
-                    responseXML = result;
-                    httpResponse.Close();
+                    using (var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse())
+                    using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
+                    {
+                        var result = streamReader.ReadToEnd();
+                        responseXML = result;
+                    }
 
                     return true;
 
@@ -309,12 +309,12 @@ namespace TalraFen
 
                 try
                 {
-                    var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
-
-                    var streamReader = new StreamReader(httpResponse.GetResponseStream());
-                    var result = streamReader.ReadToEnd();
-                    responseXML = result;
-                    httpResponse.Close();
+                    using (var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse())
+                    using (var streamReader = new StreamReader(httpResponse.GetResponseStream()))
+                    {
+                        var result = streamReader.ReadToEnd();
+                        responseXML = result;
+                    }
 
                     return true;
 
@@ -361,14 +361,17 @@ namespace TalraFen
                 // This request sets no Proxy, so the system default proxy applies. It also sets no
                 // Timeout, so the HttpWebRequest default of 100 seconds applies.
                 httpWebRequest.ProtocolVersion = HttpVersion.Version11;
-                var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
-                var statusCode = (int)httpResponse.StatusCode;
+                using (var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse())
+                {
+                    var statusCode = (int)httpResponse.StatusCode;
 
-                // The body is decoded explicitly as UTF-8.
-                var responseStream = new StreamReader(httpResponse.GetResponseStream(), Encoding.UTF8);
-                var output = responseStream.ReadToEnd();
-                responseXML = output;
-                httpResponse.Close();
+                    // The body is decoded explicitly as UTF-8.
+                    using (var responseStream = new StreamReader(httpResponse.GetResponseStream(), Encoding.UTF8))
+                    {
+                        var output = responseStream.ReadToEnd();
+                        responseXML = output;
+                    }
+                }
                 return true;
             }
             catch (Exception je)

@@ -92,10 +92,10 @@ namespace TalraFen
                 }
             }
             }
-            catch (Exception e)
+            catch (Exception)
 
             {
-                e.Message.ToString();
+                throw;
             }
             return OMNIresitem;
         }

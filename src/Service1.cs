@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Configuration;
+using System.Net;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Web;
@@ -35,6 +36,7 @@ namespace TalraFen
             string outputresult = string.Empty;
             string doctype = string.Empty;
             int txn;
+            int logId = 0;
             Hashtable hashtable1 = new Hashtable();
             DAL caller = new DAL();
             try
@@ -55,7 +57,7 @@ namespace TalraFen
                 hashtable1.Add("@RequestUri", "https://esb.insurer.example/TalraFen/Service1.svc/PullURI");
                 hashtable1.Add("@RequestMessage", pullURIRequest.ToString());
 
-                int logId = caller.execute_sprc_with_return("sp_TPA_InsertServiceLog", hashtable1);
+                logId = caller.execute_sprc_with_return("sp_TPA_InsertServiceLog", hashtable1);
                 txn = pullURIRequest.Txn;
                 oimHeader = pullURIRequest.DocDetails1.DigiLockerId;
                 Src_Request_Timestamp = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
@@ -74,7 +76,14 @@ namespace TalraFen
             }
             catch (Exception e)
             {
-                e.Message.ToString();
+                WebOperationContext.Current.OutgoingResponse.StatusCode = HttpStatusCode.InternalServerError;
+                if (logId != 0)
+                {
+                    hashtable1.Clear();
+                    hashtable1.Add("@Id", logId);
+                    hashtable1.Add("@ResMessage", e.Message);
+                    caller.execute_sprc("SP_UpdateLogs", hashtable1);
+                }
             }
             Message result = WebOperationContext.Current.CreateTextResponse(outputresult, "application/xml", Encoding.UTF8);
             return result;

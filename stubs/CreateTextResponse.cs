@@ -1,7 +1,8 @@
 // Stand-in for WebOperationContext.CreateTextResponse(string, string, Encoding), which Mono's
 // System.ServiceModel.Web lacks: with the build pointed at Mono's own assemblies, this extension
 // method binds in its place. Mono's WebMessageEncoder writes a raw body only for its own raw
-// message, so the text's bytes are read back through that encoder to make one.
+// message, so the text's bytes are read back through that encoder to make one; it carries the
+// OutgoingResponse's status code, which Mono applies to an operation's own Message no other way.
 using System.IO;
 using System.ServiceModel.Channels;
 using System.ServiceModel.Web;
@@ -15,7 +16,9 @@ namespace TalraFen
         {
             context.OutgoingResponse.ContentType = contentType;
             MessageEncoder encoder = new WebMessageEncodingBindingElement().CreateMessageEncoderFactory().Encoder;
-            return encoder.ReadMessage(new MemoryStream(encoding.GetBytes(text)), int.MaxValue, "application/octet-stream");
+            Message message = encoder.ReadMessage(new MemoryStream(encoding.GetBytes(text)), int.MaxValue, "application/octet-stream");
+            message.Properties[HttpResponseMessageProperty.Name] = new HttpResponseMessageProperty { StatusCode = context.OutgoingResponse.StatusCode };
+            return message;
         }
     }
 }

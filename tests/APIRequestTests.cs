@@ -22,6 +22,8 @@ namespace TalraFen.Tests
         {
             listener.Prefixes.Add("http://+:8093/");
             listener.Start();
+            // One connection to this server at a time, so a call that holds its connection makes the next one time out.
+            ServicePointManager.FindServicePoint(new Uri(Server)).ConnectionLimit = 1;
             new Thread(Serve) { IsBackground = true }.Start();
         }
 
@@ -41,6 +43,7 @@ namespace TalraFen.Tests
                     bool fail = context.Request.Url.AbsolutePath == "/fail";
                     byte[] body = Encoding.UTF8.GetBytes(fail ? "server error" : "answer");
                     context.Response.StatusCode = fail ? 500 : 200;
+                    context.Response.ContentLength64 = body.Length;
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }
@@ -78,6 +81,7 @@ namespace TalraFen.Tests
             Assert.True(api.CallSearchRequestAPI1(Server + "search", "{}", ref response));
             Assert.Equal("answer", response);
             Assert.Equal("<password>", requestHeaders["Password"]);
+            Assert.True(api.CallAPI(Server + "get", ref response));
         }
 
         [Fact]
@@ -122,6 +126,7 @@ namespace TalraFen.Tests
             Assert.Equal("ALNOREX", requestHeaders["X-Client-Platform"]);
             Assert.Equal("text/plain", requestHeaders["Content-Type"]);
             Assert.Equal("plain text", requestBody);
+            Assert.True(new APIRequest().CallAPI(Server + "get", ref response));
         }
     }
 }

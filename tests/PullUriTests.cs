@@ -69,5 +69,35 @@ namespace TalraFen.Tests
                 omniDocs.Stop();
             }
         }
+
+        [Fact]
+        public void FailuresAnswer500AndTheLogRowKeepsTheError()
+        {
+            // No OmniDocs stand-in is started, so the search call fails.
+            WebServiceHost host = Program.Start();
+            try
+            {
+                WebException searchFailed = Assert.Throws<WebException>(() => PullUri("INEND"));
+                Assert.Equal(HttpStatusCode.InternalServerError, ((HttpWebResponse)searchFailed.Response).StatusCode);
+                using (MySqlConnection connection = new MySqlConnection(ConfigurationManager.ConnectionStrings["TalraFen"].ConnectionString))
+                {
+                    connection.Open();
+                    string resMessage = (string)new MySqlCommand("SELECT ResMessage FROM ServiceLog ORDER BY Id DESC LIMIT 1", connection).ExecuteScalar();
+                    Assert.False(string.IsNullOrEmpty(resMessage));
+                    Assert.DoesNotContain("PullURIResponse", resMessage);
+                }
+
+                using (WebClient client = new WebClient())
+                {
+                    client.Headers[HttpRequestHeader.ContentType] = "application/xml";
+                    WebException notARequest = Assert.Throws<WebException>(() => client.UploadString(ConfigurationManager.AppSettings["BaseAddress"] + "/PullURI", "<Other/>"));
+                    Assert.Equal(HttpStatusCode.InternalServerError, ((HttpWebResponse)notARequest.Response).StatusCode);
+                }
+            }
+            finally
+            {
+                host.Close();
+            }
+        }
     }
 }
