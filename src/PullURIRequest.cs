@@ -7,7 +7,7 @@ namespace TalraFen
     public class PullURIRequest
     {
         [XmlElement(ElementName = "DocDetails")]
-        public DocDetails DocDetails1
+        public DocDetails DocDetails
         {
             get;
             set;

@@ -24,7 +24,7 @@ namespace TalraFen
                 string filename = string.Empty;
                 string oimDoctype = string.Empty;
                 string downloadurl = ConfigurationManager.AppSettings["OmniDocsDownloadUri"] ?? "https://docsutility.insurer.example/OmniDocsUploadAPI/Service.svc/OmniDocsDownloadAPI";
-                APIRequest aPIRequest = new APIRequest();
+                APIRequest apiRequest = new APIRequest();
                 string response = string.Empty;
                 string json = string.Empty;
                 PullURIResponse pullURIResponse = new PullURIResponse();
@@ -40,23 +40,23 @@ namespace TalraFen
 
                 foreach (var item in respitem.SearchResponse)
                 {
-                    foreach (var aegs in item.DataClassParam)
+                    foreach (var dataClassParam in item.DataClassParam)
 
                     {
                         if (doctype == "INEND" && ry == "1")
                         {
-                            if (aegs.DocSearchParamId == "16" && aegs.Value == "527" && ry == "1")
+                            if (dataClassParam.DocSearchParamId == "16" && dataClassParam.Value == "527" && ry == "1")
                             {
-                                AddDocDetails(item, downloadurl, aPIRequest, pullURIResponse, doctype);
+                                AddDocDetails(item, downloadurl, apiRequest, pullURIResponse, doctype);
                                 ry = "0";
                             }
                         }
 
                         if (doctype == "PODOC" && rp == "1")
                         {
-                            if (aegs.DocSearchParamId == "2" && item.FileName.Contains("PS"))
+                            if (dataClassParam.DocSearchParamId == "2" && item.FileName.Contains("PS"))
                             {
-                                AddDocDetails(item, downloadurl, aPIRequest, pullURIResponse, doctype);
+                                AddDocDetails(item, downloadurl, apiRequest, pullURIResponse, doctype);
                                 rp = "0";
                             }
                         }
@@ -100,26 +100,26 @@ namespace TalraFen
             return OMNIresitem;
         }
 
-        private void AddDocDetails(SearchResponse document, string downloadurl, APIRequest aPIRequest, PullURIResponse pullURIResponse, string doctype)
+        private void AddDocDetails(SearchResponse document, string downloadurl, APIRequest apiRequest, PullURIResponse pullURIResponse, string doctype)
         {
             string globalid = document.GlobalId;
             string docimgidx = document.OmniDocImageIndex;
-            string omnidocgamt = document.FileName;
+            string filename = document.FileName;
             string txn1 = docimgidx.ToString();
             string response = string.Empty;
             string json = @"{""DownloadRequest"": [ { ""GlobalId"": ""9EE29F091DCF44D082EE56FC"", ""OmniDocImageIndex"": ""9686667"",""FileName"": ""add 3.pdf"" } ], ""Identifier"": ""ByteArray"", ""SourceSystemName"": ""BaNCS"" } ";
             JavaScriptSerializer valueSerializer = new JavaScriptSerializer();
             json = json.Replace("\"9EE29F091DCF44D082EE56FC\"", valueSerializer.Serialize(globalid ?? string.Empty));
             json = json.Replace("\"9686667\"", valueSerializer.Serialize(docimgidx ?? string.Empty));
-            json = json.Replace("\"add 3.pdf\"", valueSerializer.Serialize(omnidocgamt ?? string.Empty));
-            aPIRequest.CallSearchRequestAPI(downloadurl, json, ref response);
+            json = json.Replace("\"add 3.pdf\"", valueSerializer.Serialize(filename ?? string.Empty));
+            apiRequest.CallSearchRequestAPI(downloadurl, json, ref response);
             response = response.Replace(@"200_", "");
             omnidownload item = new JavaScriptSerializer { MaxJsonLength = Int32.MaxValue }.Deserialize<omnidownload>(response);
            if (item != null && item.DownloadResponse != null && item.DownloadResponse.Any())
            {
-             foreach (var item1 in item.DownloadResponse)
+             foreach (var downloadResponse in item.DownloadResponse)
              {
-                string imgbase64 = item1.ByteArray;
+                string imgbase64 = downloadResponse.ByteArray;
                 if (!string.IsNullOrEmpty(imgbase64))
                 {
                    DocDetails docDetails = new DocDetails();

@@ -30,14 +30,14 @@ namespace TalraFen
             string Src_Request_Timestamp = string.Empty;
             string Gcfr_Policy_No = string.Empty;
             string searchuri = ConfigurationManager.AppSettings["OmniDocsSearchUri"] ?? "https://docsutility.insurer.example/OmniDocsUploadAPI/Service.svc/OmniDocsSearchAPI";
-            APIRequest aPIRequest = new APIRequest();
+            APIRequest apiRequest = new APIRequest();
             string response = string.Empty;
             ResponseMapping responseMapping = new ResponseMapping();
             string outputresult = string.Empty;
             string doctype = string.Empty;
             int txn;
             int logId = 0;
-            Hashtable hashtable1 = new Hashtable();
+            Hashtable parameters = new Hashtable();
             DAL caller = new DAL();
             try
             {
@@ -53,36 +53,36 @@ namespace TalraFen
                     };
                     pullURIRequest = (PullURIRequest)xmlSerializer.Deserialize(xmlDictionaryReader);
                 }
-                hashtable1.Clear();
-                hashtable1.Add("@RequestUri", "https://esb.insurer.example/TalraFen/Service1.svc/PullURI");
-                hashtable1.Add("@RequestMessage", pullURIRequest.ToString());
+                parameters.Clear();
+                parameters.Add("@RequestUri", "https://esb.insurer.example/TalraFen/Service1.svc/PullURI");
+                parameters.Add("@RequestMessage", pullURIRequest.ToString());
 
-                logId = caller.execute_sprc_with_return("sp_TPA_InsertServiceLog", hashtable1);
+                logId = caller.execute_sprc_with_return("sp_TPA_InsertServiceLog", parameters);
                 txn = pullURIRequest.Txn;
-                oimHeader = pullURIRequest.DocDetails1.DigiLockerId;
+                oimHeader = pullURIRequest.DocDetails.DigiLockerId;
                 Src_Request_Timestamp = DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss");
-                Gcfr_Policy_No = pullURIRequest.DocDetails1.PolicyNumber;
-                doctype = pullURIRequest.DocDetails1.DocType;
+                Gcfr_Policy_No = pullURIRequest.DocDetails.PolicyNumber;
+                doctype = pullURIRequest.DocDetails.DocType;
                 string jsonsrch = @"{ ""Metadata"": { ""Sender"": { ""LogicalID"": ""BaNCS"", ""TaskID"": ""SearchDocument"", ""ReferenceID"": ""ABCDEFGHIJ"", ""CreationDateTime"": ""14/02/2024 17:59:19"", ""TODID"": ""365831033414022024"" } }, ""SearchRequest"": [ { ""CategoryID"": ""1003"", ""DocumentID"": """", ""ReferenceID"": """", ""FileName"": """", ""Description"": """", ""DataClassParam"": [ { ""DocSearchParamId"": ""2"", ""Value"": ""ABCDEFGHIJ"" } ] } ], ""SourceSystemName"": ""BaNCS"", ""SearchOperator"": ""AND"" }";
                 jsonsrch = jsonsrch.Replace("\"ABCDEFGHIJ\"", new JavaScriptSerializer().Serialize(Gcfr_Policy_No ?? string.Empty));
                 jsonsrch = jsonsrch.Replace("14/02/2024 17:59:19", Src_Request_Timestamp);
-                aPIRequest.CallSearchRequestAPI(searchuri, jsonsrch, ref response);
+                apiRequest.CallSearchRequestAPI(searchuri, jsonsrch, ref response);
                 response = response.Replace(@"200_", "");
                 outputresult = responseMapping.omnisearchres(response, txn, doctype);
-                hashtable1.Clear();
-                hashtable1.Add("@Id", logId);
-                hashtable1.Add("@ResMessage", outputresult);
-                caller.execute_sprc("SP_UpdateLogs", hashtable1);
+                parameters.Clear();
+                parameters.Add("@Id", logId);
+                parameters.Add("@ResMessage", outputresult);
+                caller.execute_sprc("SP_UpdateLogs", parameters);
             }
             catch (Exception e)
             {
                 WebOperationContext.Current.OutgoingResponse.StatusCode = HttpStatusCode.InternalServerError;
                 if (logId != 0)
                 {
-                    hashtable1.Clear();
-                    hashtable1.Add("@Id", logId);
-                    hashtable1.Add("@ResMessage", e.Message);
-                    caller.execute_sprc("SP_UpdateLogs", hashtable1);
+                    parameters.Clear();
+                    parameters.Add("@Id", logId);
+                    parameters.Add("@ResMessage", e.Message);
+                    caller.execute_sprc("SP_UpdateLogs", parameters);
                 }
             }
             Message result = WebOperationContext.Current.CreateTextResponse(outputresult, "application/xml", Encoding.UTF8);
