@@ -363,8 +363,6 @@ namespace TalraFen
                 httpWebRequest.ProtocolVersion = HttpVersion.Version11;
                 using (var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse())
                 {
-                    var statusCode = (int)httpResponse.StatusCode;
-
                     // The body is decoded explicitly as UTF-8.
                     using (var responseStream = new StreamReader(httpResponse.GetResponseStream(), Encoding.UTF8))
                     {

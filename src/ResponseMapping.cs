@@ -88,7 +88,7 @@ namespace TalraFen
                     var originalText = "<PullURIResponse>";
                     var newText = "<PullURIResponse xmlns=\"https://www.digitallocker.gov.in/schema/issuer/v1/pullurirequest\">";
                     xmlText = xmlText.Replace(originalText, newText);
-                    OMNIresitem = xmlText.ToString();
+                    OMNIresitem = xmlText;
                 }
             }
             }
@@ -123,10 +123,6 @@ namespace TalraFen
                 if (!string.IsNullOrEmpty(imgbase64))
                 {
                    DocDetails docDetails = new DocDetails();
-                   Persons persons = new Persons();
-                   List<Person> personslist = new List<Person>();
-                   Person person = new Person();
-                   Photo photo = new Photo();
                    docDetails.DataContent = "<![CDATA[" + imgbase64 + "]]>";
                    docDetails.DocContent = imgbase64;
                    docDetails.URI = "com.healthinsurance.insurer-" + doctype + "-" + txn1;
